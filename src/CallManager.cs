@@ -1,9 +1,5 @@
-using IsPhone.AmsipCore.Files;
-using IsPhone.AmsipCore.Settings;
-using IsPhone.Interfaces;
+using Interfaces;
 using IsPhone.Number;
-using IsPhone.PBX;
-using Welsarex.Lync.CI.Manager.UserControls.DataObjects;
 using Welsarex.Satelite;
 using Microsoft.Lync.Model.Conversation;
 using System;
@@ -69,7 +65,7 @@ namespace Welsarex.Lync.CI.Manager
 
             public CallsState()
             {
-                ConferenceState = CONF_STATE.Off;
+                ConferenceState = CONF_STATE.ALONE;
                 Calls = new ObservableCollection<CallObject>();
             }
         }
@@ -483,7 +479,7 @@ namespace Welsarex.Lync.CI.Manager
         private static void Proxy_OnCallIncomming(ISatelite sender, string id, string remoteNumber, string remoteName, CallSession.CallState state, DIRECTION direction, bool isVideo)
         {
             // A notification that is already disconnected creates no call object and no popup.
-            if (state == CallSession.CallState.Disconnected)
+            if (state == CallSession.CallState.RELEASED)
             {
                 return;
             }
@@ -596,10 +592,10 @@ namespace Welsarex.Lync.CI.Manager
                     // is dropped, so a call that never got tracked is not added just to be removed
                     // again.
                     bool isFailedCall =
-                        (e.CallFailureReason == Phone.Call_FailureReason.NOT_FOUND ||
-                        e.CallFailureReason == Phone.Call_FailureReason.NONE);
+                        (e.CallFailureReason == IsPhone.Phone.Call_FailureReason.WRONGNUMBER ||
+                        e.CallFailureReason == IsPhone.Phone.Call_FailureReason.NORMAL);
 
-                    if (e.State == CallSession.CallState.Disconnected && isFailedCall)
+                    if (e.State == CallSession.CallState.RELEASED && isFailedCall)
                     {
                         return;
                     }
@@ -632,7 +628,7 @@ namespace Welsarex.Lync.CI.Manager
 
                 if (repeatState == false)
                 {
-                    if (e.State == CallSession.CallState.Established)
+                    if (e.State == CallSession.CallState.CONNECTED)
                     {
                         if (e.Direction == DIRECTION.INCOMING)
                         {
@@ -648,7 +644,7 @@ namespace Welsarex.Lync.CI.Manager
 
                         _toasterWindow.DelData(_currentCallObject);
                     }
-                    else if (e.State == CallSession.CallState.Disconnected)
+                    else if (e.State == CallSession.CallState.RELEASED)
                     {
                         // Only calls from a CTI sender are released locally on disconnect. This
                         // cast assumes the sender is always an ISatelite.

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 
 using Welsarex.Language;
-using Welsarex.Lync.Addins;
 
 namespace Welsarex.Lync.CI.Manager
 {

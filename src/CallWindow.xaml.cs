@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Welsarex.Message;
-using Welsarex.Lync.CI.Manager.Windows.Utils;
+using static Welsarex.Lync.CI.Manager.Windows.Utils;
 using Welsarex.Lync.CI.Manager.Settings;
 using Welsarex.Lync.CI.Manager.Windows;
 using Welsarex.Language;
 using System.Windows.Interop;
 using Timer = System.Timers.Timer;
 using Interfaces;
-using Welsarex.Lync.CI.Manager.Logger;
 using Welsarex.Multimedia;
 using System.Windows.Threading;
 using Welsarex.ThemeSupport;
@@ -124,7 +122,7 @@ namespace Welsarex.Lync.CI.Manager
         {
             Utils.Queue(this, () =>
             {
-                popUpWindow(true, false, true, true, isTopmost, DIRECTION.OUT, false);
+                popUpWindow(true, false, true, true, isTopmost, DIRECTION.OUTGOING, false);
             });
         }
 
@@ -162,7 +160,7 @@ namespace Welsarex.Lync.CI.Manager
             WindowState = WindowState.Normal;
 
             // A user request always counts as a pop-up, whatever the per-direction setting says.
-            bool popUp = (direction == DIRECTION.IN && SettingsProperty.Instance.CallWinInOpen || direction == DIRECTION.OUT && SettingsProperty.Instance.CallWinOutOpen) || fromUser;
+            bool popUp = (direction == DIRECTION.INCOMING && SettingsProperty.Instance.CallWinInOpen || direction == DIRECTION.OUTGOING && SettingsProperty.Instance.CallWinOutOpen) || fromUser;
             // Do Not Disturb hides the window even for a user request or an active call.
             if (LyncComManager.DoNotDisturb() == false && (popUp || isCallActive || Visibility == Visibility.Visible))
             {
@@ -185,7 +183,7 @@ namespace Welsarex.Lync.CI.Manager
                 Topmost = true;
                 Topmost = false;
             }
-            bool preferFocus = direction == DIRECTION.IN ? SettingsProperty.Instance.CallWinInActivate : SettingsProperty.Instance.CallWinOutActivate;
+            bool preferFocus = direction == DIRECTION.INCOMING ? SettingsProperty.Instance.CallWinInActivate : SettingsProperty.Instance.CallWinOutActivate;
             // Focus is taken only when the keypad is shown, because the focus goes to the dialpad.
             if ((isSetFocus && preferFocus || fromUser) && SettingsProperty.Instance.ShowKeypad)
             {

@@ -20,12 +20,10 @@ using Welsarex.Lync.CI.Manager.Settings;
 using Welsarex.Settings;
 using Welsarex.ImageLibrary;
 using Welsarex.Language;
-using Welsarex.Message;
 using Welsarex.Log;
 using Welsarex.PopUp;
 using Welsarex.Properties;
 using Interfaces;
-using Interfaces.Directory;
 
 namespace Welsarex.Lync.CI.Manager
 {
@@ -60,7 +58,7 @@ namespace Welsarex.Lync.CI.Manager
             // as incoming.
             DialPlanManager.ConversionLogger = delegate(string number, DialPlanManager.Purpose purpose, string log)
             {
-                DebugHelper.AddInformation(null, DateTime.Now, purpose == DialPlanManager.Purpose.Call ? Interfaces.DIRECTION.OUT : Interfaces.DIRECTION.IN, string.Format("Number conversion for {0}: '{1}'", purpose, number), log);
+                DebugHelper.AddInformation(null, DateTime.Now, purpose == DialPlanManager.Purpose.Call ? Interfaces.DIRECTION.OUTGOING : Interfaces.DIRECTION.INCOMING, string.Format("Number conversion for {0}: '{1}'", purpose, number), log);
             };
         }
 
@@ -309,7 +307,7 @@ namespace Welsarex.Lync.CI.Manager
                         _networkConnectionLost = true;
                         CallManager.DisableMenu(true);
                         Msg_Helper.AddMessage(PopupMessageType.std_network_connection_error, "Network Error", "No internet connection.", "Contact your network administrator.");
-                        DebugHelper.AddInformation(null, DateTime.Now, Interfaces.DIRECTION.OUT, "Network connection lost.");
+                        DebugHelper.AddInformation(null, DateTime.Now, Interfaces.DIRECTION.OUTGOING, "Network connection lost.");
                         Welsarex.Satelite.Proxy.StopOnDisconnect();
                     }
                 }
@@ -322,7 +320,7 @@ namespace Welsarex.Lync.CI.Manager
                         _isNetworkAvailable = true;
                         CallManager.DisableMenu(false);
                         Msg_Helper.DelMessage(PopupMessageType.std_network_connection_error);
-                        DebugHelper.AddInformation(null, DateTime.Now, Interfaces.DIRECTION.OUT, "Network connection available.");
+                        DebugHelper.AddInformation(null, DateTime.Now, Interfaces.DIRECTION.OUTGOING, "Network connection available.");
                         // _networkConnectionLost is never reset. Every later reconnect after the
                         // first outage also calls RestartOnReconnect.
                         if (_networkConnectionLost)
@@ -508,7 +506,7 @@ namespace Welsarex.Lync.CI.Manager
         {
             // An OFFLINE output means the phone line is free, so Lync shows Free. Any other output
             // state, including unknown ones, shows Busy.
-            if (presenceState == Interfaces.AVAILABILITY.OFFLINE)
+            if (presenceState == Interfaces.AVAILABILITY.Offline)
             {
                 LyncComManager.SetPresence(ContactAvailability.Free, false);                
             }
@@ -529,11 +527,11 @@ namespace Welsarex.Lync.CI.Manager
                 case Interfaces.CallSession.CallState.CONNECTED:                                        
                     state = "CONNECTED";
                     break;
-                case Interfaces.CallSession.CallState.ONHOLD:
-                case Interfaces.CallSession.CallState.LOCALHOLD:
+                case Interfaces.CallSession.CallState.REMOTEHELD:
+                case Interfaces.CallSession.CallState.LOCALHELD:
                     state = "HOLD";
                     break;
-                case Interfaces.CallSession.CallState.DISCONNECTED:
+                case Interfaces.CallSession.CallState.RELEASED:
                 default:
                     state = "DISCONNECTED";
                     break;
@@ -551,11 +549,11 @@ namespace Welsarex.Lync.CI.Manager
                 case Interfaces.CallSession.CallState.CONNECTED:                    
                     strState = "CONNECTED";
                     break;
-                case Interfaces.CallSession.CallState.ONHOLD:
-                case Interfaces.CallSession.CallState.LOCALHOLD:
+                case Interfaces.CallSession.CallState.REMOTEHELD:
+                case Interfaces.CallSession.CallState.LOCALHELD:
                     strState = "HOLD";
                     break;
-                case Interfaces.CallSession.CallState.DISCONNECTED:
+                case Interfaces.CallSession.CallState.RELEASED:
                 default:
                     strState = "DISCONNECTED";
                     break;

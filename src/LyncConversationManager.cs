@@ -1,7 +1,6 @@
 namespace Welsarex.Lync.CI.Manager
 {
     using Interfaces;
-    using Lync.CI.Views;
     using Microsoft.Lync.Model.Conversation;
     using System;
     using System.Collections.Concurrent;

@@ -9,7 +9,6 @@ using System.Xml.XPath;
 using Welsarex.DataStructures;
 using Welsarex.Language;
 using Welsarex.Log;
-using Welsarex.Miscelleanous;
 using Welsarex.Properties;
 using Welsarex.Settings;
 using Interfaces;

@@ -1,5 +1,4 @@
 using Welsarex.DialPlan;
-using Welsarex.Miscelleanous;
 using Welsarex.Multimedia;
 using Interfaces;
 using System;

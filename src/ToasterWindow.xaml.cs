@@ -12,7 +12,6 @@ using System.Timers;
 using Welsarex.Language;
 using Welsarex.PopUp;
 using Interfaces;
-using Welsarex.Console;
 
 namespace Welsarex.Lync.CI.Manager
 {
@@ -81,7 +80,7 @@ namespace Welsarex.Lync.CI.Manager
                     this.InvalidateMeasure();
                     this.UpdateLayout();
 
-                    Welsarex.Lync.CI.Manager.Windows.Utils.PositionNextToTaskbar(this, this._taskBar, startingUp: true);
+                    Welsarex.Lync.CI.Manager.Windows.Utils.PositionNextToTaskbar(this, this._taskBar, useActualSize: true);
                     // Applied on every relayout instead of once, so the window stays out of
                     // Alt+Tab whenever it is placed again.
                     WindowsAPI.HideFromAltTab(new WindowInteropHelper(this).Handle);
@@ -285,7 +284,7 @@ namespace Welsarex.Lync.CI.Manager
         {
             // The window height follows its content, so each size change places it again next to
             // the taskbar to keep it in position.
-            Welsarex.Lync.CI.Manager.Windows.Utils.PositionNextToTaskbar(this, this._taskBar, startingUp: true);
+            Welsarex.Lync.CI.Manager.Windows.Utils.PositionNextToTaskbar(this, this._taskBar, useActualSize: true);
         }
     }
 }

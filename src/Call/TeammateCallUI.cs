@@ -1,4 +1,4 @@
-using Welsarex.Interfaces;
+using Interfaces;
 using Welsarex.Multimedia;
 using Welsarex.Properties;
 using System;
@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using System.ComponentModel;
-using Welsarex.Lync.CI.Manager.Speech;
 using Microsoft.Lync.Model;
 
 namespace Welsarex.Lync.CI.Manager.Call

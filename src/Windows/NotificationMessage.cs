@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Welsarex.Interfaces;
 namespace Welsarex.Lync.CI.Manager.Windows
 {
     /// <summary>

@@ -12,7 +12,6 @@ using System.Windows.Controls.Primitives;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using Welsarex.Log;
-using Welsarex.Console;
 
 namespace Welsarex.Lync.CI.Manager.Windows
 {

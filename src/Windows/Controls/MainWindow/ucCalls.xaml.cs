@@ -308,11 +308,11 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls.MainWindow {
                     if (Proxy.GetOutput()?.IsSupportsCallGroup != true) {
                         imgConfHeld.Visibility   = Visibility.Collapsed;
                         imgConfHangup.Visibility = Visibility.Collapsed;
-                    } else if (this.conferenceState == Interfaces.CONF_STATE.TALK) {
+                    } else if (this.conferenceState == Interfaces.CONF_STATE.CONF) {
                         imgConfHeld.Visibility   = Visibility.Visible;
                         imgConfHeld.IsChecked    = false;
                         imgConfHangup.Visibility = Visibility.Visible;
-                    } else if (this.conferenceState == Interfaces.CONF_STATE.HOLD) {
+                    } else if (this.conferenceState == Interfaces.CONF_STATE.CONFHELD) {
                         imgConfHeld.Visibility   = Visibility.Visible;
                         imgConfHeld.IsChecked    = true;
                         imgConfHangup.Visibility = Visibility.Visible;
@@ -367,9 +367,9 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls.MainWindow {
         /// <param name="e"></param>
         private void imgConfState_MouseLeftButtonUp(object sender, RoutedEventArgs e) {
             // In any other conference state the click has no effect.
-            if (this.conferenceState == Interfaces.CONF_STATE.TALK) {
+            if (this.conferenceState == Interfaces.CONF_STATE.CONF) {
                 Proxy.BeginConferenceHold();
-            } else if (this.conferenceState == Interfaces.CONF_STATE.HOLD) {
+            } else if (this.conferenceState == Interfaces.CONF_STATE.CONFHELD) {
                 Proxy.BeginConferenceTalk();
             }
         }

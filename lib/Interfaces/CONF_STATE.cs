@@ -1,0 +1,9 @@
+namespace Interfaces
+{
+    public enum CONF_STATE
+    {
+        ALONE,
+        CONF,
+        CONFHELD
+    }
+}

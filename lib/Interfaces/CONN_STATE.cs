@@ -1,0 +1,9 @@
+namespace Interfaces
+{
+    public enum CONN_STATE
+    {
+        UNREGISTERED,
+        REGISTERED,
+        ERROR
+    }
+}

@@ -1,0 +1,9 @@
+namespace Interfaces
+{
+    public class CallLogs
+    {
+        public CallLogsCategory placed;
+        public CallLogsCategory received;
+        public CallLogsCategory missed;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Interfaces
+{
+    public class CallLogsCategory
+    {
+        public CallLogsEntry[] callLogsEntry;
+    }
+}

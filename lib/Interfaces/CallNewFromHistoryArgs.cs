@@ -1,0 +1,9 @@
+using System;
+
+namespace Interfaces
+{
+    public class CallNewFromHistoryArgs : EventArgs
+    {
+        public string Number { get; set; }
+    }
+}

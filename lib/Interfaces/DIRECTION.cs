@@ -1,0 +1,10 @@
+namespace Interfaces
+{
+    public enum DIRECTION
+    {
+        INCOMING,
+        OUTGOING,
+        BIDIRECTIONAL,
+        UNDEFINED
+    }
+}

@@ -1,0 +1,10 @@
+namespace Interfaces
+{
+    /// <summary>
+    /// Items are all EnhancedCallLogsEntry or all EnhancedCallLogsExtendedEntry.
+    /// </summary>
+    public class EnhancedCallLogsCategory
+    {
+        public object[] Items;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Interfaces
+{
+    public interface IDeviceDetectionService
+    {
+        IDeviceList GetPlaybackDevicesList();
+        IDeviceList GetRecordingDevicesList();
+        IDeviceList GetVideoDevicesList();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Interfaces
+{
+    public enum PlatformType
+    {
+        Ucatl,
+        Broadsoft,
+        AvayaBreeze,
+        OTSP,
+        PagerOnly
+    }
+}
