@@ -1,0 +1,30 @@
+// Stands in for the Lync client SDK (Microsoft.Lync.Model): the client's open conversations.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Lync.Model.Conversation
+{
+    public class ConversationManager
+    {
+        public event EventHandler<ConversationManagerEventArgs> ConversationAdded;
+        public event EventHandler<ConversationManagerEventArgs> ConversationRemoved;
+
+        public IList<Conversation> Conversations { get; } = new List<Conversation>();
+
+        internal Conversation AddConversation(IEnumerable<Contact> participants)
+        {
+            var conversation = new Conversation(this, participants);
+            Conversations.Add(conversation);
+            ConversationAdded?.Invoke(this, new ConversationManagerEventArgs(conversation));
+            return conversation;
+        }
+
+        internal bool RemoveConversation(Conversation conversation)
+        {
+            if (!Conversations.Remove(conversation))
+                return false;
+            ConversationRemoved?.Invoke(this, new ConversationManagerEventArgs(conversation));
+            return true;
+        }
+    }
+}
