@@ -588,7 +588,7 @@ namespace Welsarex.Lync.CI.Manager
                 }
                 else
                 {
-                    // An unknown call id that arrives already disconnected with NOT_FOUND or NONE
+                    // An unknown call id that arrives already released with WRONGNUMBER or NORMAL
                     // is dropped, so a call that never got tracked is not added just to be removed
                     // again.
                     bool isFailedCall =
@@ -639,7 +639,7 @@ namespace Welsarex.Lync.CI.Manager
                         }
                         else if (e.Direction == DIRECTION.OUTGOING)
                         {
-                            _callWindow.ActivateCallWindow(SettingsProperty.Instance.CallWinOutOpen, SettingsProperty.Instance.CallWinInActivate, SettingsProperty.Instance.CallWinInForeground, e.Direction);
+                            _callWindow.ActivateCallWindow(SettingsProperty.Instance.CallWinOutOpen, SettingsProperty.Instance.CallWinOutActivate, SettingsProperty.Instance.CallWinOutForeground, e.Direction);
                         }
 
                         _toasterWindow.DelData(_currentCallObject);

@@ -1,7 +1,8 @@
 // Stands in for the phone backend (SIP stack, CTI link, PBX): a CTI desk-phone line and a SIP
 // softphone line that keep their calls and raise the events a real backend would. No remote party
-// answers here: a host rings the chosen line through RingIncoming. The voicemail box is the number
-// in the program's appSettings key "VoicemailNumber".
+// answers here: a host rings the chosen line through RingIncoming and tells the voicemail box's
+// messages through MessagesWaiting. The voicemail box is the number in the program's appSettings key
+// "VoicemailNumber".
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -29,12 +30,11 @@ namespace Welsarex.Satelite
         private static string _lyncVideoDevice = "";
 
         #region Events
-        // Raised by PBX features (menu links, feature indicators, voicemail box, team) this stand-in has not.
+        // Raised by PBX features (menu links, feature indicators, team) this stand-in has not.
 #pragma warning disable CS0067
         public static event Action<string, string, ISatelite> OnReceivedMenuInfos;
         public static event Action<ISatelite, StateIndicator> OnStateIndicatorChanged;
         public static event Action OnApplicationExit;
-        public static event EventHandler<VoicemailEventArgs> OnVoiceMailReceived;
         public static event EventHandler<RemotePartUpdateArgs> OnRemotePartUpdate;
         public static event EventHandler<TeammateCalledArgs> OnTeammateCall;
         public static event EventHandler<CallNewFromHistoryArgs> OnCallNewFromHistory;
@@ -52,6 +52,7 @@ namespace Welsarex.Satelite
         public static event Action<ISatelite, string, CONF_STATE> OnCallConference;
         public static event Action<ISatelite, string, CONF_STATE> OnCallGroup;
         public static event Action<ISatelite, string, bool> OnCallMuteChange;
+        public static event EventHandler<VoicemailEventArgs> OnVoiceMailReceived;
         #endregion
 
         #region Lines
@@ -183,6 +184,14 @@ namespace Welsarex.Satelite
             OnCallIncomming?.Invoke(_output, call.Id, remotePart, remoteName, State.IDLE, DIRECTION.INCOMING, false);
             Set(_output, call, State.IDLE);
             return call.Id;
+        }
+
+        /// <summary>
+        /// Host entry: the voicemail box tells how many messages it holds (null: not known).
+        /// </summary>
+        public static void MessagesWaiting(int? messageCount, int? newMessageCount)
+        {
+            OnVoiceMailReceived?.Invoke(_output, new VoicemailEventArgs { MessageCount = messageCount, NewMessageCount = newMessageCount });
         }
 
         public static void CallNew(string callId, string number)
