@@ -11,12 +11,17 @@ using Welsarex.Language;
 using System.Windows.Controls.Primitives;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
+using Interfaces;
 using Welsarex.Log;
 
 namespace Welsarex.Lync.CI.Manager.Windows
 {
 	public static class Utils
 	{
+		public static void Queue(System.Windows.Threading.DispatcherObject owner, Action action)
+		{
+			Welsarex.Lync.CI.Manager.Utils.Queue(owner, action);
+		}
 
 		public static double PixelsToWpfUnits(Window window, double pixels)
 		{

@@ -1,0 +1,10 @@
+namespace Welsarex.ConsoleLog
+{
+    public static class Log
+    {
+        public static void WriteLine(string text)
+        {
+            System.Console.WriteLine(text);
+        }
+    }
+}
