@@ -137,6 +137,14 @@ namespace Welsarex.Lync.CI.Manager
                 Welsarex.Satelite.Proxy.GetTeamServices().TeamUpdated += new EventHandler<EventArgs>(CoreManager_TeamUpdated);
             }
 
+            #region System Tray
+            SystemTray.Create(SystemTray_NotifyHelper_OnDoubleClick, NotifyHelper_OnVoiceDoubleClick, NotifyHelper_OnOpening);
+            SystemTray.SetOutputs(Welsarex.Satelite.Proxy.GetSatelites(), WinMenu_ToolStripMenuItemOutput_Click);
+            SystemTray.Add(LangManager.GetValue("MENU_DIALPAD", "Dialpad"), SystemTray_MenuItemDialpad_Click);
+            SystemTray.Add(LangManager.GetValue("MENU_CONFERENCE_CALL", "Conference call"), SystemTray_ConfMenuItemConferenceCall_Click);
+            SystemTray.Add(LangManager.GetValue("MENU_EXIT", "Exit"), SystemTray_MenuItemExit_Click);
+            #endregion
+
             LyncComManager.Start();
 
             // The provisioned configuration must be in XmlHelper before
@@ -349,6 +357,7 @@ namespace Welsarex.Lync.CI.Manager
 
         private static void Msg_Helper_OnPopUpMessageDel(object sender, DeletePopupMessageArgs e)
         {
+            CallManager.DeleteNotificationMessage(e);
         }
 
         private static void NotifyHelper_OnVoiceDoubleClick(object sender, EventArgs e)
@@ -914,6 +923,7 @@ namespace Welsarex.Lync.CI.Manager
             {
                 Utils.AppQueue(delegate()
                 {
+                    SystemTray.SetPresence(presenceList, Proxy_MenuItemProfile_Click);
                 });
             }
         }
@@ -963,7 +973,7 @@ namespace Welsarex.Lync.CI.Manager
 
         private static void Proxy_OnReceivedMenuItem(string pUri, string header, ISatelite satelite)
         {
-            Utils.AppQueue(delegate() { });
+            Utils.AppQueue(delegate() { SystemTray.AddLink(header, pUri, WinMenu_ToolStripMenuItemLink_Click); });
         }
 
         #region WinMenu
@@ -1238,6 +1248,11 @@ namespace Welsarex.Lync.CI.Manager
                 String.Format(LangManager.GetValue("LABEL_VM_UNREAD_MESSAGES_COUNT", "{0} unread messages."), e.MessageCount.Value) :
                 LangManager.GetValue("LABEL_VM_UNREAD_MESSAGES", "You have unread messages.");
 
+            if (HasVoicemail)
+            {
+                Msg_Helper.AddMessage(PopupMessageType.std_voice_mail, LangManager.GetValue("LABEL_VM", "Voicemail"), message, null);
+            }
+            Utils.AppQueue(() => SystemTray.ShowVoicemail(HasVoicemail));
 
             if (e.MessageCount.HasValue)
             {

@@ -128,6 +128,7 @@ namespace Welsarex.Lync.CI.Manager
                 if (!callManaged) {
                     // Handle call via manager
                     if(this.CheckCall(avMod.Conversation)) {
+                        this.TakeOverCall(avMod);
                         return;
                     }
                 }
