@@ -1253,6 +1253,7 @@ namespace Welsarex.Lync.CI.Manager
                 Msg_Helper.AddMessage(PopupMessageType.std_voice_mail, LangManager.GetValue("LABEL_VM", "Voicemail"), message, null);
             }
             Utils.AppQueue(() => SystemTray.ShowVoicemail(HasVoicemail));
+            CallManager.CallWindow?.UpdateVoicemail(HasVoicemail);
 
             if (e.MessageCount.HasValue)
             {
