@@ -21,15 +21,6 @@ namespace Welsarex.Lync.CI.Manager
             public int Y;
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        public struct RECT
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
-        }
-
         /// <summary>
         /// Win32 WINDOWPLACEMENT; its public fields are what XmlSerializer stores.
         /// </summary>
@@ -41,7 +32,7 @@ namespace Welsarex.Lync.CI.Manager
             public int showCmd;
             public POINT minPosition;
             public POINT maxPosition;
-            public RECT normalPosition;
+            public Win.API.RECT normalPosition;
 
             public void AdjustWidth(int minimum)
             {
