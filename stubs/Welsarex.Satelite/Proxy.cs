@@ -145,9 +145,12 @@ namespace Welsarex.Satelite
             OnProfileChanged?.Invoke(_output, null, _presence, true);
         }
 
-        // The lines' presence follows their calls, not Lync's.
+        /// <summary>
+        /// The availability the user sets in Lync becomes the chosen presence of the presence list.
+        /// </summary>
         public static void NewLyncAvailability(int availability)
         {
+            _presence = (AVAILABILITY)availability;
         }
 
         public static string LyncActiveRecordingDevice() => _lyncAudioDevice;
