@@ -7,7 +7,6 @@ namespace Microsoft.Lync.Model.Conversation
     public class ConversationManager
     {
         public event EventHandler<ConversationManagerEventArgs> ConversationAdded;
-        public event EventHandler<ConversationManagerEventArgs> ConversationRemoved;
 
         public IList<Conversation> Conversations { get; } = new List<Conversation>();
 
@@ -21,10 +20,7 @@ namespace Microsoft.Lync.Model.Conversation
 
         internal bool RemoveConversation(Conversation conversation)
         {
-            if (!Conversations.Remove(conversation))
-                return false;
-            ConversationRemoved?.Invoke(this, new ConversationManagerEventArgs(conversation));
-            return true;
+            return Conversations.Remove(conversation);
         }
     }
 }
