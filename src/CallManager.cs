@@ -400,6 +400,7 @@ namespace Welsarex.Lync.CI.Manager
                 // The object is disposed before it is removed, and only the first entry with this
                 // id is released.
                 calls[0].Dispose();
+                _toasterWindow.DelData(calls[0]);
                 State.Calls.Remove(calls[0]);
                 OnCallsStateChanged(DIRECTION.BIDIRECTIONAL);
 

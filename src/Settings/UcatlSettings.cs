@@ -162,6 +162,7 @@ namespace Welsarex.Lync.CI.Manager.Settings
 
 				}
 				doc.Add(settings);
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				File.WriteAllText(path, doc.ToString());
 			}
 			catch (Exception ex)

@@ -1,5 +1,7 @@
-// Stands in for the Lync client SDK (Microsoft.Lync.Model): the one running client, signed in as the current user.
+// Stands in for the Lync client SDK (Microsoft.Lync.Model): the one running client, signed in as the current user. Its
+// contacts and active devices come from the program's appSettings: "LyncContacts", "LyncAudioDevice", "LyncVideoDevice".
 using System;
+using System.Configuration;
 using Microsoft.Lync.Model.Conversation;
 using Microsoft.Lync.Model.Device;
 using Microsoft.Lync.Model.Extensibility;
@@ -15,7 +17,12 @@ namespace Microsoft.Lync.Model
         {
             var user = Environment.UserName.ToLower();
             Self = new Self(ContactManager.AddContact("sip:" + user + "@" + Environment.UserDomainName.ToLower(), Environment.UserName, "", "", ContactAvailability.Free));
+            ContactManager.Load(ConfigurationManager.AppSettings["LyncContacts"]);
+            DeviceManager.ActiveAudioDevice = ActiveDevice(ConfigurationManager.AppSettings["LyncAudioDevice"]);
+            DeviceManager.ActiveVideoDevice = ActiveDevice(ConfigurationManager.AppSettings["LyncVideoDevice"]);
         }
+
+        private static Device.Device ActiveDevice(string name) => string.IsNullOrEmpty(name) ? null : new Device.Device(name);
 
         public static LyncClient GetClient(bool sideBySide = false) => _client;
 

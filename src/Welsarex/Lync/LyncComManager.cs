@@ -563,6 +563,16 @@ namespace Welsarex.Lync
         static void _lyncConvervManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
         {
             lyncConversationManager.ManageConversation(e.Conversation);
+            if (SettingsProperty.Instance.ShowQuickCallSidebar)
+                openQuickCallSidebar(e.Conversation);
+        }
+
+        /// <summary>
+        /// Kept apart from the handler, so the window type is only loaded when the sidebar is on.
+        /// </summary>
+        private static void openQuickCallSidebar(Conversation conversation)
+        {
+            Welsarex.Lync.CI.Manager.Windows.QuickCallSidebar.Open(conversation);
         }
 
         /// <summary>
