@@ -64,19 +64,19 @@ namespace Welsarex.Lync.CI.Manager.Tests
 
         /// <summary>
         /// Interfaces.Properties reads PlatformType from the appSettings: body runs in an AppDomain
-        /// configured for the platform, finds "dir" (a new folder) and "option", and leaves its
-        /// findings in "result".
+        /// configured for the platform, finds "dir" (a new folder, which holds the device-management
+        /// configuration "devicemanagement.json"), and leaves its findings in "result".
         /// </summary>
-        public static string OnPlatform(PlatformType type, CrossAppDomainDelegate body, bool option = false)
+        public static string OnPlatform(PlatformType type, CrossAppDomainDelegate body)
         {
             var dir = NewFolder();
             var config = Path.Combine(dir, "app.config");
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"PlatformType\" value=\"" + type + "\" /></appSettings></configuration>");
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"PlatformType\" value=\"" + type + "\" />"
+                + "<add key=\"DeviceManagementConfig\" value=\"" + Path.Combine(dir, "devicemanagement.json") + "\" /></appSettings></configuration>");
             var domain = AppDomain.CreateDomain(type.ToString(), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             try
             {
                 domain.SetData("dir", dir);
-                domain.SetData("option", option);
                 domain.DoCallBack(body);
                 return (string)domain.GetData("result");
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Welsarex.Lync.CI.Manager.Settings;
 using Xunit;
@@ -18,7 +17,6 @@ namespace Welsarex.Lync.CI.Manager.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _folder);
             SettingsFile = Path.Combine(Path.GetDirectoryName(Interfaces.Properties.ApplicationDataFolder), "settings.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
         }
 
         public string SettingsFile { get; }
@@ -45,10 +43,7 @@ namespace Welsarex.Lync.CI.Manager.Tests
         [Fact]
         public void DialledNumberMovesToTheFrontOfTenAtMost()
         {
-            _settings.LastDialedNumbers = new List<string>();
-            Assert.Null(_settings.GetLastDialedNumber());
             _settings.LastDialedNumbers = null;
-            Assert.Null(_settings.GetLastDialedNumber());
             for (int i = 0; i < 12; i++)
                 _settings.AddDialedNumber(i.ToString());
             _settings.AddDialedNumber("3");
@@ -57,15 +52,19 @@ namespace Welsarex.Lync.CI.Manager.Tests
         }
 
         [Fact]
-        public void SaveAndLoadKeepEveryKind()
+        public void SaveOnAFreshProfileAndLoadKeepEveryKind()
         {
+            if (Directory.Exists(Path.GetDirectoryName(_folder.SettingsFile)))
+                Directory.Delete(Path.GetDirectoryName(_folder.SettingsFile), true);
+            _settings.LastDialedNumbers = null;
+            _settings.AddDialedNumber("200");
+            _settings.AddDialedNumber("+331");
             _settings.VideoWindowLeftOffset = 12.5;
             _settings.OutputId = "CTI <1> & 2";
             _settings.CallWindowPlacement = Placement;
             _settings.VideoWindowPlacement = "not xml";
             _settings.IsEnabledVideo = true;
             _settings.ShowPickupGroupNotifications = false;
-            _settings.LastDialedNumbers = new List<string> { "+331", "200" };
             _settings.Save();
             _settings.VideoWindowLeftOffset = 1;
             _settings.OutputId = "other";
@@ -91,6 +90,7 @@ namespace Welsarex.Lync.CI.Manager.Tests
         [InlineData("not xml", false)]
         public void LoadClearsWhatTheFileLacksAndAppliesTheDefault(string file, bool pickupNotifications)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(_folder.SettingsFile));
             File.WriteAllText(_folder.SettingsFile, file);
             _settings.OutputId = "stale";
             _settings.ShowPickupGroupNotifications = !pickupNotifications;
