@@ -4,12 +4,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Interfaces;
+using Welsarex.Language;
 
 namespace Welsarex.Lync.CI.Manager
 {
     /// <summary>
-    /// The tray icon with its menu, and a second icon shown while there is voicemail. No art
-    /// ships, so both use system icons. CoreManager attaches its handlers.
+    /// The tray icon with its menu, and a second icon shown while there is voicemail; both use
+    /// system icons. CoreManager attaches its handlers.
     /// </summary>
     internal static class SystemTray
     {
@@ -24,11 +25,11 @@ namespace Welsarex.Lync.CI.Manager
             _icon.DoubleClick += doubleClick;
             _icon.ContextMenuStrip.Opening += opening;
 
-            _voicemailIcon = new NotifyIcon { Icon = SystemIcons.Information, Text = "Voicemail" };
+            _voicemailIcon = new NotifyIcon { Icon = SystemIcons.Information, Text = LangManager.GetValue("LABEL_VM", "Voicemail") };
             _voicemailIcon.DoubleClick += voicemailDoubleClick;
 
-            _outputs = new ToolStripMenuItem("Output");
-            _presence = new ToolStripMenuItem("Presence");
+            _outputs = new ToolStripMenuItem(LangManager.GetValue("MENU_OUTPUT", "Output"));
+            _presence = new ToolStripMenuItem(LangManager.GetValue("MENU_PRESENCE", "Presence"));
             _icon.ContextMenuStrip.Items.Add(_outputs);
             _icon.ContextMenuStrip.Items.Add(_presence);
         }

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Welsarex.ExtendedControls
 {
     /// <summary>
-    /// A button for an image; no art ships with the program, so it shows its content only.
+    /// A button for an image; it shows its content.
     /// </summary>
     public class ImageButton : Button
     {

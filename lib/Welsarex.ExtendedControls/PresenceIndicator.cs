@@ -11,7 +11,7 @@ namespace Welsarex.ExtendedControls
     /// </summary>
     public class PresenceIndicator : Control
     {
-        public static readonly DependencyProperty ContactUriProperty = DependencyProperty.Register(nameof(ContactUri), typeof(string), typeof(PresenceIndicator),
+        public static readonly DependencyProperty ContactUriProperty = DependencyProperty.Register("ContactUri", typeof(string), typeof(PresenceIndicator),
             new PropertyMetadata(null, (d, e) => ((PresenceIndicator)d).Follow((string)e.NewValue)));
 
         private Contact _contact;

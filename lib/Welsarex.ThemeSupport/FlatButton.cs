@@ -12,7 +12,7 @@ namespace Welsarex.ThemeSupport
     /// </summary>
     public class FlatButton : Button
     {
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(nameof(IsChecked), typeof(bool), typeof(FlatButton),
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool), typeof(FlatButton),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((FlatButton)d).Background = (bool)e.NewValue ? Brushes.LightBlue : Brushes.Transparent));
 
         private DateTime _ignoreDeadline;

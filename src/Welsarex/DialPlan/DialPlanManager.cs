@@ -40,8 +40,12 @@ namespace Welsarex.DialPlan
             _rulesFilePath = rulesFilePath;
             _localOnly = localOnly;
             if (File.Exists(rulesFilePath))
+            {
                 using (var reader = File.OpenText(rulesFilePath))
+                {
                     DialRules = (List<DialPlanRule>)_serializer.Deserialize(reader);
+                }
+            }
         }
 
         /// <summary>
@@ -50,7 +54,9 @@ namespace Welsarex.DialPlan
         public void LoadFromXml(string xml)
         {
             using (var reader = new StringReader(xml))
+            {
                 DialRules = (List<DialPlanRule>)_serializer.Deserialize(reader);
+            }
             SaveToFile();
         }
 
@@ -58,7 +64,9 @@ namespace Welsarex.DialPlan
         {
             Directory.CreateDirectory(Path.GetDirectoryName(_rulesFilePath));
             using (var writer = File.Create(_rulesFilePath))
+            {
                 _serializer.Serialize(writer, DialRules);
+            }
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Windows.Media.Imaging;
 namespace Welsarex.ImageLibrary
 {
     /// <summary>
-    /// No art ships with the program: every icon is a blank, transparent 1x1 image.
+    /// Every icon is a blank, transparent 1x1 image.
     /// </summary>
     public static class Pictures
     {

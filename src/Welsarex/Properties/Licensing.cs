@@ -1,5 +1,5 @@
-// The licence check stays in force: no licence is held here, so none is available and
-// none enables a backend.
+// Reports no license: none is available and none enables a backend, so CoreManager loads both
+// lines.
 namespace Welsarex.Properties
 {
     public static class Licensing

@@ -1,4 +1,4 @@
-// Stands in for the Lync client SDK (Microsoft.Lync.Model): the conversation added or removed.
+// Stands in for the Lync client SDK (Microsoft.Lync.Model): the conversation added.
 using System;
 
 namespace Microsoft.Lync.Model.Conversation
