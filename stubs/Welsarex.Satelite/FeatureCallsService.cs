@@ -1,5 +1,5 @@
-// Stands in for the phone backend: the pickup group, here the user's own lines; it tells which call
-// rings in it and picks that call up.
+// Stands in for the phone backend: the pickup group, which is the user's team. It tells each call
+// ringing at a teammate, and PickupCall takes the longest-ringing one over onto the chosen line.
 using System;
 using Interfaces;
 
@@ -7,22 +7,17 @@ namespace Welsarex.Satelite
 {
     internal class FeatureCallsService : IFeatureCallsService
     {
-        private string _callId;
-
         public event EventHandler<PickupGroupArgs> PickupGroupStatusChanged;
 
-        public void PickupCall()
-        {
-            if (_callId != null)
-                Proxy.BeginCallTalkInAllSatelites(_callId);
-        }
+        public void PickupCall() => Proxy.TakeOver(null);
 
-        internal void Ringing(Line line, Call call)
+        /// <summary>
+        /// Tells that the call rings in the group, or has left it (the program then clears its list,
+        /// so Proxy tells the calls still ringing again).
+        /// </summary>
+        internal void Tell(Call call, bool ringing)
         {
-            if (call?.Id == _callId)
-                return;
-            _callId = call?.Id;
-            PickupGroupStatusChanged?.Invoke(this, new PickupGroupArgs { Status = call != null, CallerNumber = call?.Remote, CalledNumber = line.ID });
+            PickupGroupStatusChanged?.Invoke(this, new PickupGroupArgs { Status = ringing, CallerNumber = call.Remote, CalledNumber = call.Teammate });
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stands in for the phone backend: one line, a SIP softphone or a CTI desk phone, with its calls.
+// Stands in for the phone backend: one line, a SIP softphone or a CTI desk phone, with its number
+// and its calls.
 using System.Collections.Generic;
 using Interfaces;
 
@@ -6,14 +7,16 @@ namespace Welsarex.Satelite
 {
     internal class Line : ISatelite
     {
-        public Line(string id, bool isCti)
+        public Line(string id, bool isCti, string number)
         {
             ID = id;
             IsCTI = isCti;
+            Number = number ?? "";
         }
 
         public string ID { get; }
         public bool IsCTI { get; }
+        public string Number { get; }
         public bool IsLoggedIn { get; set; }
         // A desk phone answers by going off-hook (Talk), and has no camera.
         public bool IsSupportsCallAccept => !IsCTI;
