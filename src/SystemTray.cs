@@ -41,7 +41,7 @@ namespace Welsarex.Lync.CI.Manager
 
         internal static void AddLink(string header, string uri, EventHandler click)
         {
-            _icon.ContextMenuStrip.Items.Insert(0, new ToolStripMenuItem(header, null, click) { Tag = uri });
+            _icon.ContextMenuStrip.Items.Insert(_icon.ContextMenuStrip.Items.IndexOf(_outputs), new ToolStripMenuItem(header, null, click) { Tag = uri });
         }
 
         internal static void SetOutputs(IEnumerable<ISatelite> satelites, EventHandler click)

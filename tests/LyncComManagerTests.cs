@@ -124,7 +124,7 @@ namespace Welsarex.Lync.CI.Manager.Tests
         }
 
         [Fact]
-        public void PresenceTheUserSetsReachesThePhoneBackend()
+        public void DoNotDisturbTheUserSetsMutesTheRingerAndIsReported()
         {
             var reported = new List<ContactAvailability>();
             LyncComManager.ContactAvailabilityChangedHandler handler = a => reported.Add(a);

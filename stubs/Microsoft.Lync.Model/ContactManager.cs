@@ -11,7 +11,7 @@ namespace Microsoft.Lync.Model
         private readonly Dictionary<string, Contact> _contacts = new Dictionary<string, Contact>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// Host entry: puts a contact in the directory, replacing any with the same URI.
+        /// Puts a contact in the directory, replacing any with the same URI.
         /// </summary>
         public Contact AddContact(string uri, string displayName, string firstName, string lastName, ContactAvailability availability, params ContactEndpoint[] endpoints)
         {

@@ -36,8 +36,9 @@ namespace Prilefen.MsgPipe
             lock (_lock)
             {
                 _writer = null;
-                _server?.Dispose();
+                NamedPipeServerStream server = _server;
                 _server = null;
+                server?.Dispose();
             }
         }
 
@@ -71,7 +72,9 @@ namespace Prilefen.MsgPipe
                     server.WaitForConnection();
                     StreamReader reader = new StreamReader(server);
                     lock (_lock)
+                    {
                         _writer = new StreamWriter(server) { AutoFlush = true };
+                    }
 
                     try
                     {
@@ -84,7 +87,9 @@ namespace Prilefen.MsgPipe
                     }
 
                     lock (_lock)
+                    {
                         _writer = null;
+                    }
                     server.Disconnect();
                 }
             }

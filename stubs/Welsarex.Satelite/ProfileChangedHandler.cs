@@ -1,5 +1,5 @@
 // Stands in for the phone backend: a line's profile (image, presence) changed. A named delegate keeps
-// WPF types out of Proxy's fields, so Proxy loads where WPF is missing.
+// WPF types out of Proxy's fields.
 using System.Windows.Media.Imaging;
 using Interfaces;
 

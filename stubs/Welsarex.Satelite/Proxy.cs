@@ -154,7 +154,6 @@ namespace Welsarex.Satelite
         #region Presence and devices
         /// <summary>
         /// The items are made on the application's dispatcher, as callers may be on a pool thread.
-        /// The lambda captures items, so no WPF type lands in Proxy's lambda cache.
         /// </summary>
         public static List<MenuItem> PresenceListGet()
         {
@@ -367,7 +366,9 @@ namespace Welsarex.Satelite
         public static string GetRemoteNameFromSipBook(string number)
         {
             lock (_lines)
+            {
                 return _lines.SelectMany(l => l.Log).LastOrDefault(c => c.Remote == number && !string.IsNullOrEmpty(c.RemoteName))?.RemoteName;
+            }
         }
 
         /// <summary>
@@ -385,7 +386,9 @@ namespace Welsarex.Satelite
                 to = to.AddDays(1).AddTicks(-1);
             List<Call> log;
             lock (_lines)
+            {
                 log = line.Log.Where(c => c.Start >= from && c.Start <= to).ToList();
+            }
             Func<Func<Call, bool>, CallLogsEntry[]> entries = kind => log.Where(kind).Reverse()
                 .Skip(startIndex).Take(count > 0 ? count : int.MaxValue)
                 .Select(c =>
@@ -494,9 +497,12 @@ namespace Welsarex.Satelite
 
         /// <summary>
         /// The call leaves here; its far end's call goes on to number (a teammate's rings no one on).
+        /// An empty number is no number of the PBX: the call stays as it is.
         /// </summary>
         private static void Forward(Call call, string number)
         {
+            if (string.IsNullOrEmpty(number))
+                return;
             string farNumber = call.Remote;
             Call far = HandOver(call);
             if (far != null && far.Line == null)
@@ -544,8 +550,8 @@ namespace Welsarex.Satelite
         private static void Rejoin(Call call, string number, Call peer, bool up)
         {
             call.Peer = peer;
-            call.Remote = number;
             call.RemoteName = GetRemoteNameFromSipBook(number);
+            call.Remote = number;
             call.Up = up;
             if (call.Line != null)
                 OnRemotePartUpdate?.Invoke(call.Line, new RemotePartUpdateArgs { CallId = call.Id, UUID = call.Id, RemotePart = "sip:" + number + "@" + Host });
@@ -634,16 +640,17 @@ namespace Welsarex.Satelite
         }
 
         /// <summary>
-        /// Requests the same of each call of the chosen line's conference, then tells its new conference state.
+        /// Requests the same of each call of the conference (the chosen line's, else the line that holds
+        /// one), then tells its new conference state.
         /// </summary>
         private static void Conference(Action<Call> request, CONF_STATE confState)
         {
             lock (_lines)
             {
-                Line line = _output;
-                string conference = line.Conference;
-                if (conference == null)
+                Line line = _output?.Conference != null ? _output : _lines.Find(l => l.Conference != null);
+                if (line == null)
                     return;
+                string conference = line.Conference;
                 foreach (Call call in line.Calls.ToList())
                     request(call);
                 OnCallGroup?.Invoke(line, conference, confState);
