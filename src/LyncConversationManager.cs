@@ -64,7 +64,7 @@ namespace Welsarex.Lync.CI.Manager
                         mod.ModalityStateChanged += LyncConversationManager_ModalityStateChanged;
                 }
 
-                var voiceState = (conv.Modalities[ModalityTypes.AudioVideo] as Microsoft.Lync.Model.Conversation.AudioVideo.AVModality)?.State;
+                var voiceState = (conv.Modalities[ModalityTypes.AudioVideo] as Microsoft.Lync.Model.Conversation.AudioVideo.AVModality)?.State ?? ModalityState.Disconnected;
                 // A conversation whose AV modality is missing or disconnected starts as IM-only;
                 // any other AV state counts as voice.
                 this.conversations[conv] = new ConversationExtendedState

@@ -1,5 +1,6 @@
 using System.Linq;
 using Microsoft.Lync.Model;
+using Microsoft.Lync.Model.Conversation;
 using Microsoft.Lync.Model.Extensibility;
 using Welsarex.Lync;
 using Xunit;
@@ -23,6 +24,20 @@ namespace Welsarex.Lync.CI.Manager.Tests
             Assert.Contains("sip:jo@x", calls);
             Assert.Empty(new[] { "sip:kim@x", "sip:lou@x", "sip:max@x" }.Intersect(calls));
             Assert.DoesNotContain("sip:jo@x", LyncComManager.GetSkypeCallRemoteUris());
+        }
+
+        [Fact]
+        public void AConversationWithoutAudioVideoIsNoCall()
+        {
+            var client = LyncClient.GetClient(false);
+            LyncClient.GetAutomation().BeginStartConversation(AutomationModalities.InstantMessage, new[] { "sip:ned@x" }, null, null, null);
+            var conversation = client.ConversationManager.Conversations.Last();
+            conversation.Modalities[ModalityTypes.AudioVideo] = null;
+            var manager = new LyncConversationManager(client);
+
+            manager.ManageConversation(conversation);
+
+            Assert.Empty(manager.GetSkypeCallRemoteUris());
         }
     }
 }

@@ -101,9 +101,11 @@ namespace Welsarex.Lync
             try
             {
                 // Only the background thread sets this flag, so two quick calls to Start can both
-                // pass the check and subscribe the presence handler twice.
+                // pass the check and start two loops.
                 if (!_isRunningThread)
                 {
+                    _endThreads = false;
+                    OnContactPresenceChanged -= LyncComManager_OnContactPresenceChanged;
                     OnContactPresenceChanged += LyncComManager_OnContactPresenceChanged;
                     Interfaces.ThreadUtils.StartBackgroundThread(processSearcher, null, true);
                     return true;
@@ -207,9 +209,10 @@ namespace Welsarex.Lync
                 return;
             // The callback runs on a client SDK thread. onResult is called only when a contact is
             // found; no callback means no match or no search.
-            _lyncClient.ContactManager.BeginSearch(localNumber, (ar) =>
+            var contactManager = _lyncClient.ContactManager;
+            contactManager.BeginSearch(localNumber, (ar) =>
             {
-                Contact sContact = findContact(_lyncClient.ContactManager.EndSearch(ar).Contacts);
+                Contact sContact = findContact(contactManager.EndSearch(ar).Contacts);
                 if (sContact != null)
                     onResult(sContact);
             }, null);
@@ -361,11 +364,19 @@ namespace Welsarex.Lync
                     }
 
                     // Publishing is asynchronous. A failure in EndPublishContactInformation is
-                    // thrown on the callback thread, outside the catch below.
-                    _lyncClient.Self.BeginPublishContactInformation(availInformations
+                    // caught and logged on the callback thread.
+                    var self = _lyncClient.Self;
+                    self.BeginPublishContactInformation(availInformations
                     , result =>
                     {
-                        _lyncClient.Self.EndPublishContactInformation(result);
+                        try
+                        {
+                            self.EndPublishContactInformation(result);
+                        }
+                        catch (Exception err)
+                        {
+                            err.Log("SetPresence");
+                        }
                     }, "Update my status");
                 }
             }
@@ -386,9 +397,7 @@ namespace Welsarex.Lync
             {   
                 if (e.ChangedContactInformation.Count == 17)
                     return;
-                // When the client is null this check passes, and the next line then throws into
-                // the catch.
-                if ((_lyncClient != null) && (_lyncClient.State != ClientState.SignedIn))
+                if ((_lyncClient == null) || (_lyncClient.State != ClientState.SignedIn))
                     return;
                 object o = _lyncClient.Self.Contact.GetContactInformation(ContactInformationType.Availability);
                 if (o != null)
@@ -419,14 +428,17 @@ namespace Welsarex.Lync
         private static void searchAsyncCallBack(IAsyncResult ar)
         {
             // The callback runs on a client SDK thread; an exception here is not caught by this
-            // class.
-            SearchResults results = _lyncClient.ContactManager.EndSearch(ar);
+            // class. The client is read once, as the background loop may clear it meanwhile.
+            var lyncClient = _lyncClient;
+            if (lyncClient == null)
+                return;
+            SearchResults results = lyncClient.ContactManager.EndSearch(ar);
             if ((results == null) || (results.Contacts.Count == 0))
                 return;
 
             Contact sContact = findContact(results.Contacts);
             // The user's own contact is never reported, even when it is the only hit.
-            if ((sContact == null) || (sContact == _lyncClient.Self.Contact))
+            if ((sContact == null) || (sContact == lyncClient.Self.Contact))
                 return;
 
             string searchId = ar.AsyncState as string;
@@ -503,21 +515,25 @@ namespace Welsarex.Lync
         }
         private static void createAsyncCallBack(IAsyncResult ar)
         {
-            SearchResults results = _lyncClient.ContactManager.EndSearch(ar);
+            var lyncClient = _lyncClient;
+            if (lyncClient == null)
+                return;
+            SearchResults results = lyncClient.ContactManager.EndSearch(ar);
             if ((results == null) || (results.Contacts.Count == 0))
                 return;
 
             // Kept in a static field, so an overlapping search replaces the previous target.
             _contactToAdd = findContact(results.Contacts);
-            if ((_contactToAdd == null) || (_contactToAdd == _lyncClient.Self.Contact))
+            if ((_contactToAdd == null) || (_contactToAdd == lyncClient.Self.Contact))
                 return;
 
             var modalitySettings = new Dictionary<AutomationModalitySettings, object>();
                     // FirstInstantMessage set to false opens the chat window without sending an
                     // opening message.
                     modalitySettings.Add(AutomationModalitySettings.FirstInstantMessage, false);
-                    // _myAutomation is set only by the background loop once the client is found.
-                    _myAutomation.BeginStartConversation(AutomationModalities.InstantMessage, new List<string> 
+                    // _myAutomation is set by the background loop once the client has settled; until
+                    // then the client's automation is asked for here.
+                    (_myAutomation ?? LyncClient.GetAutomation()).BeginStartConversation(AutomationModalities.InstantMessage, new List<string> 
                                                         { 
                                                             _contactToAdd .Uri                                                        
                                                         },
@@ -598,9 +614,11 @@ namespace Welsarex.Lync
                         
                         System.Threading.Thread.Sleep(5000);
                         System.Diagnostics.Trace.WriteLine("Prilefen\tInfo\tRegister for Lync CLient");
-                        // Handlers are attached to a new client object after each cleanup. The old
-                        // object's handlers are not removed.
+                        // Handlers are attached after each cleanup, first removed so that a client
+                        // object returned again is not attached twice.
+                        _lyncClient.Self.Contact.ContactInformationChanged -= contact_ContactInformationChanged;
                         _lyncClient.Self.Contact.ContactInformationChanged += contact_ContactInformationChanged;
+                        _lyncClient.ConversationManager.ConversationAdded -= _lyncConvervManager_ConversationAdded;
                         _lyncClient.ConversationManager.ConversationAdded += _lyncConvervManager_ConversationAdded;
                         _myAutomation = LyncClient.GetAutomation();
                         System.Diagnostics.Trace.WriteLine("Lync available");
@@ -681,19 +699,19 @@ namespace Welsarex.Lync
             {
                 // OpenSubKey returns null if the key is missing; the resulting exception is logged
                 // and the sound is left unchanged.
-                var myKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("AppEvents\\Schemes\\Apps\\Communicator\\LYNC_fastbusy\\.Current", true);
-
-                var settingvalue = myKey.GetValue("", "");
-                if ((settingvalue is string) && !string.IsNullOrEmpty(settingvalue.ToString()))
+                using (var myKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("AppEvents\\Schemes\\Apps\\Communicator\\LYNC_fastbusy\\.Current", true))
                 {
-                    // A non-empty current sound is copied to settingBackup before the default
-                    // value is emptied, so a later run does not overwrite the backup with an empty
-                    // value.
-                    myKey.SetValue("settingBackup", (string)settingvalue, Microsoft.Win32.RegistryValueKind.String);
+                    var settingvalue = myKey.GetValue("", "");
+                    if ((settingvalue is string) && !string.IsNullOrEmpty(settingvalue.ToString()))
+                    {
+                        // A non-empty current sound is copied to settingBackup before the default
+                        // value is emptied, so a later run does not overwrite the backup with an empty
+                        // value.
+                        myKey.SetValue("settingBackup", (string)settingvalue, Microsoft.Win32.RegistryValueKind.String);
+                    }
+
+                    myKey.SetValue("", "", Microsoft.Win32.RegistryValueKind.String);
                 }
-
-                myKey.SetValue("", "", Microsoft.Win32.RegistryValueKind.String);
-
             }
             catch (Exception err)
             {
