@@ -208,6 +208,13 @@ namespace Welsarex.Lync.CI.Manager
             Proxy.OnCallStateChanged -= Proxy_OnCallStateChanged;
             Proxy.OnVoiceMailReceived -= Proxy_OnVoiceMailReceived;
             Proxy.OnRemotePartUpdate -= Proxy_OnRemotePartUpdate;
+            Proxy.OnNameFound -= Proxy_OnNameFound;
+            Proxy.OnTeammateCall -= Proxy_OnTeammateCall;
+            Proxy.OnCallConference -= Proxy_OnCallConference;
+            Proxy.OnCallGroup -= Proxy_OnCallGroup;
+            if (featureServices != null)
+                featureServices.PickupGroupStatusChanged -= FeatureServices_PickupGroupStatusChanged;
+            featureServices = null;
         }
 
         public static void WinResetPos()

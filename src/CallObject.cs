@@ -122,6 +122,7 @@ namespace Welsarex.Lync.CI.Manager
             Welsarex.Satelite.Proxy.OnCallConference -= Proxy_OnConference;
             Welsarex.Satelite.Proxy.OnCallGroup -= Proxy_OnGroup;
             Welsarex.Satelite.Proxy.OnCallMuteChange -= Proxy_OnCallMuteChange;
+            _callHangupTimer.Dispose();
             DurationManager.Dispose();
         }
 
@@ -563,8 +564,11 @@ namespace Welsarex.Lync.CI.Manager
                     DurationManager.DurationMessage = LangManager.GetValue("MSG_ALERTING", "(calling you)");
                 }
             }
-            else if (CurrentCallState == Interfaces.CallSession.CallState.DIALING ||
-               CurrentCallState == Interfaces.CallSession.CallState.REMOTEHELD)
+            else if (CurrentCallState == Interfaces.CallSession.CallState.DIALING)
+            {
+                DurationManager.DurationMessage = LangManager.GetValue("MSG_RINGING", "(Ringing)");
+            }
+            else if (CurrentCallState == Interfaces.CallSession.CallState.REMOTEHELD)
             {
                 DurationManager.DurationMessage = LangManager.GetValue("MSG_REMOTEHELD", "(Remote Held)");
             }
@@ -579,12 +583,13 @@ namespace Welsarex.Lync.CI.Manager
         }
 
         /// <summary>
-        /// Applies the event without comparing callId or sender, so a mute change for any call
-        /// updates this one too.
+        /// Applies the event only to this call: same satelite and same call ID.
         /// </summary>
         private void Proxy_OnCallMuteChange(Interfaces.ISatelite sender, string callId, bool isMute)
         {
             Utils.AppQueue(() => {
+                if (Satelite.ID != sender.ID || ID != callId)
+                    return;
                 IsMute = isMute;
                 UpdateDurationMessage();
             });

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Timers;
 using System.Windows.Controls;
@@ -227,11 +228,12 @@ namespace Welsarex.Lync.CI.Manager
         }
 
         /// <summary>
-        /// The timer is stopped first, so a reachability check cannot restart or stop backends
-        /// while they are being torn down.
+        /// The check is detached and the timer stopped first, so a reachability check cannot restart
+        /// or stop backends while they are being torn down.
         /// </summary>
         public static void Dispose()
         {
+            _checkTimer.Elapsed -= _checkTimer_Elapsed;
             _checkTimer.Stop();
             LyncComManager.Dispose();
             CallManager.Dispose();
@@ -568,9 +570,7 @@ namespace Welsarex.Lync.CI.Manager
                     break;
             }
 
-            // Incoming calls are reported with an empty call id, unlike state changes, which carry
-            // e.CallId.
-            Helper.SendCallState(String.Empty, "false", String.Empty, strState, string.Empty);
+            Helper.SendCallState(callId, "false", String.Empty, strState, string.Empty);
         }
 
         private static void Proxy_OnCallLogsReceived(ISatelite sender, object data)
@@ -1047,7 +1047,8 @@ namespace Welsarex.Lync.CI.Manager
                     string telNumber = string.Empty;
                     // For dial requests, the values are mode markers and the keys are the contact
                     // URIs. The first matching marker in this order wins: Ask, WorkPhone,
-                    // HomePhone, MobilePhone, OpenOnly, then a plain "number" key.
+                    // HomePhone, MobilePhone, OpenOnly, then a plain "number" key, then a key
+                    // holding a "callto:" address.
                     if (data.ContainsValue("Ask"))
                     {
                         useremail = data.Keys[data.IndexOfValue("Ask")];
@@ -1134,7 +1135,7 @@ namespace Welsarex.Lync.CI.Manager
                             CallManager.CallInitiate(telNumber);
                         }
                     }
-                    else if (useremail.ToLower().Contains("callto:"))
+                    else if ((useremail = data.Keys.FirstOrDefault(k => k.ToLower().Contains("callto:"))) != null)
                     {
                         telNumber = useremail.Replace("callto:", "").Trim();
                         if (!string.IsNullOrEmpty(telNumber))

@@ -36,11 +36,12 @@ namespace Welsarex.Lync.CI.Manager
         }
 
         /// <summary>
-        /// This only detaches the handler. The timer is neither stopped nor disposed here.
+        /// Detaches the handler and disposes the timer, which stops it.
         /// </summary>
         public void Dispose()
         {
             _durationTimer.Elapsed -= durationTimer_Elapsed;
+            _durationTimer.Dispose();
         }
 
         #region Duration
@@ -93,9 +94,8 @@ namespace Welsarex.Lync.CI.Manager
         public void StopDurationTimer()
         {
             _durationTimer.Stop();
-            // No change notification is raised here. Duration keeps showing the last value until
-            // something else raises a change.
             DurationSec = -1;
+            RaisePropertyChanged("Duration");
         }
 
         #endregion

@@ -548,34 +548,38 @@ namespace Welsarex.Lync.CI.Manager
             {
                 // CreateSubKey opens the key or creates it if missing, so even reading can create
                 // the Run key.
-                RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
-                // Only the presence of the "Lync_Addon" value counts; the path it holds is not
-                // checked.
-                return key != null && (key.GetValue("Lync_Addon") != null);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run"))
+                {
+                    // Only the presence of the "Lync_Addon" value counts; the path it holds is not
+                    // checked.
+                    return key != null && (key.GetValue("Lync_Addon") != null);
+                }
             }
             set
             {
-                RegistryKey key = Registry.CurrentUser.CreateSubKey(
-                 "Software\\Microsoft\\Windows\\CurrentVersion\\Run");
-                if (key != null)
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(
+                 "Software\\Microsoft\\Windows\\CurrentVersion\\Run"))
                 {
-                    if (value)
+                    if (key != null)
                     {
-                        // CodeBase is a file URI, so it is changed to a local path before the
-                        // executable name is added.
-                        string ApplicationExeDir = new System.Uri(
-                        System.IO.Path.GetDirectoryName(
-                        System.Reflection.Assembly.GetExecutingAssembly().CodeBase)).LocalPath;
-
-
-                        key.SetValue("Lync_Addon", System.IO.Path.Combine(ApplicationExeDir,
-                             "Welsarex.Lync.CI.Manager.exe"));
-                    }
-                    else
-                    {
-                        if (key.GetValue("Lync_Addon") != null)
+                        if (value)
                         {
-                            key.DeleteValue("Lync_Addon");
+                            // CodeBase is a file URI, so it is changed to a local path before the
+                            // executable name is added.
+                            string ApplicationExeDir = new System.Uri(
+                            System.IO.Path.GetDirectoryName(
+                            System.Reflection.Assembly.GetExecutingAssembly().CodeBase)).LocalPath;
+
+
+                            key.SetValue("Lync_Addon", System.IO.Path.Combine(ApplicationExeDir,
+                                 "Welsarex.Lync.CI.Manager.exe"));
+                        }
+                        else
+                        {
+                            if (key.GetValue("Lync_Addon") != null)
+                            {
+                                key.DeleteValue("Lync_Addon");
+                            }
                         }
                     }
                 }
