@@ -147,11 +147,12 @@ namespace Welsarex.Lync.CI.Manager
            // with id None are never replaced.
            DeleteMessagesById(e.Id); // deletes an earlier message with this id
             var message = new NotificationMessage(e);            
-            // The button handler removes the message from the list but does not call
-            // RefreshControls, so the window is not hidden here when this empties it.
+            // The button handler removes the message from the list and refreshes, so the window
+            // hides when this empties it.
             message.ButtonClicked += (s, e2) =>
             {
                 this.notificationMessages.Remove(message);
+                UpdateUI(false);
             };      
             this.notificationMessages.Add(message);
             UpdateUI(true);

@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Diagnostics.Eventing.Reader;
 using Welsarex.Log;
+using Interfaces;
 using Welsarex.Lync.CI.Manager.UserControls;
 
 namespace Welsarex.Lync.CI.Manager.DragDrop
@@ -197,9 +198,9 @@ namespace Welsarex.Lync.CI.Manager.DragDrop
                             System.Windows.DragDrop.DoDragDrop(m_DragInfo.VisualSource, data, m_DragInfo.Effects);
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        ;
+                        ex.Log("DragSource_PreviewMouseMove");
                     }
                     finally
                     {
@@ -323,7 +324,10 @@ namespace Welsarex.Lync.CI.Manager.DragDrop
 
                 e.Handled = true; // We've handled the drop, don't do anything
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ex.Log("DropTarget_PreviewDrop");
+            }
         }
 
         private static void DropTarget_GiveFeedback(Object sender, GiveFeedbackEventArgs e)

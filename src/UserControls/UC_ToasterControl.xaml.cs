@@ -9,7 +9,7 @@ namespace Welsarex.Lync.CI.Manager.UserControls
     {
         /// <summary>
         /// One keypad shared by all toasts; a WPF element has only one parent, so each toast places
-        /// it in its popup on open and removes it on unload.
+        /// it in its popup on open and removes it on close and on unload.
         /// </summary>
         static ucDialpad forward;
 
@@ -92,6 +92,7 @@ namespace Welsarex.Lync.CI.Manager.UserControls
             DragDropHandler.SetIsDragSource(this, true);
 
             forward.Transferred -= new EventHandler<NumberDialedEventArgs>(forwardDialpad_Transferred);
+            this.brdForwardDialpad.Child = null;
             this.btnRedirect.IsChecked = false;
         }
 

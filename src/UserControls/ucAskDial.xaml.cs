@@ -17,6 +17,7 @@ namespace Welsarex.Lync.CI.Manager.UserControls
         private string _workPhone = string.Empty;
         private string _homePhone = string.Empty;
         private string _mobilePhone = string.Empty;
+        private string _contactId = string.Empty;
 
         public ucAskDial()
         {
@@ -24,8 +25,8 @@ namespace Welsarex.Lync.CI.Manager.UserControls
 
             btnCallInProgress.ToolTip = Welsarex.Language.LangManager.GetValue("TOOLTIP_CALLINPROGRESS", "Call in progress...");
 
-            // Subscribes to a shared static event. The handler compares neither searchId nor
-            // contactUri, so whichever found contact arrives sets the displayed name.
+            // Subscribes to a shared static event. The handler takes only the search this dialog
+            // started, whose searchId is the contact shown.
             Multimedia.MSearchInterface.OnContactFound += MSearchInterface_OnContactFound;
         }
 
@@ -38,9 +39,12 @@ namespace Welsarex.Lync.CI.Manager.UserControls
             _workPhone = workPhone;
             _homePhone = homePhone;
             _mobilePhone = mobilePhone;
+            _contactId = contactId;
 
-            // The name arrives later through OnContactFound, not from this call.
-            Multimedia.MSearchInterface.SearchContact(contactId, String.Empty);
+            // The name arrives later through OnContactFound, not from this call; until then, and
+            // when the search finds nobody, no name is shown.
+            Utils.Queue(this, new Action(() => txtRemoteName.Text = String.Empty));
+            Multimedia.MSearchInterface.SearchContact(contactId, contactId);
 
             Utils.Queue(this, new Action(() =>
             {
@@ -94,8 +98,7 @@ namespace Welsarex.Lync.CI.Manager.UserControls
 
         private void MSearchInterface_OnContactFound(bool isFound, string contactUri, string displayName, string searchId)
         {
-            // A failed search leaves the previously shown name in place.
-            if (!isFound) return;
+            if (!isFound || searchId != _contactId) return;
 
             Utils.Queue(this, new Action(() =>
             {

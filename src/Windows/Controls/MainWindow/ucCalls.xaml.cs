@@ -107,13 +107,14 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls.MainWindow {
                 this.imgVideoState.Visibility = Visibility.Collapsed;
             }
 
-            // Handlers on CallManager and Proxy are subscribed on Loaded and removed in
-            // UserControl_Unloaded. Keep the two lists in sync so an unloaded control is not
-            // updated or kept referenced.
+            // Handlers on CallManager and Proxy are subscribed, and the video status timer started,
+            // on Loaded and removed or stopped in UserControl_Unloaded. Keep the two lists in sync
+            // so an unloaded control is not updated or kept referenced.
             Proxy.OnCallNewFromHistory       += Proxy_OnCallNewFromHistory;
             CallManager.CallsStateChanged    += CallManager_CallCollectionChanged;
             Proxy.OnOutputChanged            += Proxy_OnOutputChanged;
             CallManager.OnVoiceMailReceived  += CallManager_OnVoiceMailReceived;
+            this._videoStateTimer.Start();
 
             this.SetData(CallManager.State.Calls, CallManager.State.ConferenceState, Interfaces.DIRECTION.UNDEFINED);
 
@@ -141,6 +142,7 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls.MainWindow {
             CallManager.CallsStateChanged   -= CallManager_CallCollectionChanged;
             Proxy.OnOutputChanged           -= Proxy_OnOutputChanged;
             CallManager.OnVoiceMailReceived -= CallManager_OnVoiceMailReceived;
+            this._videoStateTimer.Stop();
         }
 
         private void UpdateButtons() {
