@@ -254,8 +254,6 @@ namespace Welsarex.Lync.CI.Manager
             {
                 callInitiate(number, null);
             });
-
-            bool show = SettingsProperty.Instance.CallWinOutOpen;
         }
 
 
@@ -280,7 +278,7 @@ namespace Welsarex.Lync.CI.Manager
             // The accept request is sent even when the id is not tracked. Only the toaster cleanup
             // depends on finding it.
             List<CallObject> calls = State.Calls
-                       .Where(CallObject => CallObject.ID == id)
+                       .Where(call => call.ID == id)
                        .ToList();
 
             if (calls.Count == 0)
@@ -297,7 +295,7 @@ namespace Welsarex.Lync.CI.Manager
                 satelite.CallRedirect(id, number);
 
             List<CallObject> calls = State.Calls
-                       .Where(CallObject => CallObject.ID == id)
+                       .Where(call => call.ID == id)
                        .ToList();
 
             if (calls.Count == 0)
@@ -354,7 +352,7 @@ namespace Welsarex.Lync.CI.Manager
             Proxy.BeginCallTalk(satelite, id);
 
             List<CallObject> calls = State.Calls
-                       .Where(CallObject => CallObject.ID == id)
+                       .Where(call => call.ID == id)
                        .ToList();
 
             if (calls.Count > 0)
@@ -378,7 +376,7 @@ namespace Welsarex.Lync.CI.Manager
             Proxy.BeginCallRelease(satelite, id);
 
             List<CallObject> calls = State.Calls
-                       .Where(CallObject => CallObject.ID == id)
+                       .Where(call => call.ID == id)
                        .ToList();
 
             if (calls.Count > 0)
@@ -396,7 +394,7 @@ namespace Welsarex.Lync.CI.Manager
             Utils.AppQueue(() =>
             {
                 List<CallObject> calls = State.Calls
-                   .Where(CallObject => CallObject.ID == id)
+                   .Where(call => call.ID == id)
                    .ToList();
 
                 if (calls.Count == 0)
@@ -565,9 +563,9 @@ namespace Welsarex.Lync.CI.Manager
             {
                 // Matches on UUID without regard to case, unlike the other handlers, which compare
                 // CallId exactly.
-                CallObject obj = State.Calls.FirstOrDefault((c) => c.ID.ToLower() == e.UUID.ToLower());
+                CallObject call = State.Calls.FirstOrDefault((c) => c.ID.ToLower() == e.UUID.ToLower());
 
-                if (obj == null)
+                if (call == null)
                 {
                     return;
                 }
@@ -575,7 +573,7 @@ namespace Welsarex.Lync.CI.Manager
                 // Only the user part of the SIP URI is kept as the remote number.
                 string number = Spliter.Parse(e.RemotePart).SipUriUser;
 
-                obj.SetRemote(number, true);
+                call.SetRemote(number, true);
             });
         }
 
@@ -586,7 +584,7 @@ namespace Welsarex.Lync.CI.Manager
             Utils.AppQueue(() =>
             {
                 List<CallObject> calls = State.Calls
-                   .Where(CallObject => CallObject.ID == e.CallId)
+                   .Where(call => call.ID == e.CallId)
                    .ToList();
 
                 // The current call object is whichever call last changed state.

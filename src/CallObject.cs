@@ -106,10 +106,10 @@ namespace Welsarex.Lync.CI.Manager
             IsEnabledCallHangup   = visi( Fake == false );
             // The extra-buttons row is shown only when showMore is set and it would contain at
             // least one visible button (DTMF or forward).
-            Boolean perhapsInvisible = ( IsEnabledDtmf == Visibility.Visible || IsEnabledCallForward == Visibility.Visible );
+            Boolean hasExtraButton = ( IsEnabledDtmf == Visibility.Visible || IsEnabledCallForward == Visibility.Visible );
             IsEnabledLess = Visibility.Collapsed;
             IsEnabledMore = Visibility.Collapsed;
-            IsEnabledExtraButtons = visi(  perhapsInvisible == true &&  showMore );
+            IsEnabledExtraButtons = visi(  hasExtraButton == true &&  showMore );
             // The IM button and the accept group are never visible together: IM is hidden while
             // the call can still be accepted.
             IsEnabledIm = visi( Fake == false && enaRedirect == false );
@@ -312,8 +312,8 @@ namespace Welsarex.Lync.CI.Manager
         {
             // Child, fake and conference calls are indented 20 units to the left, so they appear
             // nested under their parent.
-            bool him = HasChildren || Fake || InConference();
-            MyMargin = him ? new Thickness(20, 0, 0, 0) : new Thickness(0, 0, 0, 0);
+            bool indent = HasChildren || Fake || InConference();
+            MyMargin = indent ? new Thickness(20, 0, 0, 0) : new Thickness(0, 0, 0, 0);
         }
 
         private string GetFailureText(IsPhone.Phone.Call_FailureReason failure)
@@ -450,7 +450,7 @@ namespace Welsarex.Lync.CI.Manager
             });
         }
 
-        private static float LetterCount(string str) {
+        private static int LetterCount(string str) {
             return str.Where(c => Char.IsLetter(c)).Count();
         }
         /// <summary>

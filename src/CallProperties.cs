@@ -68,12 +68,7 @@ namespace Welsarex.Lync.CI.Manager
         #endregion
         #region IsEnabledAudioSettings
         
-        /// <summary>
-        /// The field carries a stray "e" (IsEnabledAudioSettingseProperty), but the registered name
-        /// is IsEnabledAudioSettings. Bindings use the registered name, so renaming the field alone
-        /// does not affect XAML.
-        /// </summary>
-        public static readonly DependencyProperty IsEnabledAudioSettingseProperty = DependencyProperty.Register("IsEnabledAudioSettings", typeof(Visibility), typeof(CallObject),
+        public static readonly DependencyProperty IsEnabledAudioSettingsProperty = DependencyProperty.Register("IsEnabledAudioSettings", typeof(Visibility), typeof(CallObject),
           new UIPropertyMetadata(Visibility.Collapsed));
 
         /// <summary>
@@ -81,8 +76,8 @@ namespace Welsarex.Lync.CI.Manager
         /// </summary>
         public Visibility IsEnabledAudioSettings
         {
-            set { SetValue(IsEnabledAudioSettingseProperty, value); }
-            get { return (Visibility)GetValue(IsEnabledAudioSettingseProperty); }
+            set { SetValue(IsEnabledAudioSettingsProperty, value); }
+            get { return (Visibility)GetValue(IsEnabledAudioSettingsProperty); }
         }
         #endregion
         #region IsEnabledMute

@@ -45,7 +45,7 @@ namespace Welsarex.Lync.CI.Manager
         private void SetupLocationChangedTimer()
         {
             _locationChangedTimer = new Timer();
-            _locationChangedTimer.Elapsed += _locationChangedTime_Elapsed;
+            _locationChangedTimer.Elapsed += _locationChangedTimer_Elapsed;
         }
 
         public void LoadDefaultPos()
@@ -126,11 +126,11 @@ namespace Welsarex.Lync.CI.Manager
             });
         }
 
-        public void ShowAskDialWindow(bool fromUser, bool value, bool isTopmost, DIRECTION dir)
+        public void ShowAskDialWindow(bool fromUser, bool isShowAskDial, bool isTopmost, DIRECTION dir)
         {
             Utils.Queue(this, () =>
             {
-                popUpWindow(fromUser, false, true, true, isTopmost, dir, value);
+                popUpWindow(fromUser, false, true, true, isTopmost, dir, isShowAskDial);
             });
         }
 
@@ -206,7 +206,7 @@ namespace Welsarex.Lync.CI.Manager
             this.UpdateLayout();
         }
 
-        void _locationChangedTime_Elapsed(object sender, EventArgs e)
+        void _locationChangedTimer_Elapsed(object sender, EventArgs e)
         {
             _locationChangedTimer.Stop();
             Utils.Queue(this, () =>

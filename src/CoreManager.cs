@@ -283,7 +283,7 @@ namespace Welsarex.Lync.CI.Manager
         {
             try
             {
-                System.Net.IPHostEntry ip = System.Net.Dns.GetHostEntry("www.google.com");
+                System.Net.Dns.GetHostEntry("www.google.com");
                 return true;
             }
             catch (System.Net.Sockets.SocketException ex)
@@ -1274,7 +1274,7 @@ namespace Welsarex.Lync.CI.Manager
 
         public static void GotoVoicemail()
         {
-            bool ret = Proxy.BeginCallVoiceMessaging();
+            Proxy.BeginCallVoiceMessaging();
         }
 
         private static void Proxy_MenuItemProfile_Click(object sender, EventArgs e)

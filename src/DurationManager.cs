@@ -115,13 +115,13 @@ namespace Welsarex.Lync.CI.Manager
         /// CallerMemberName fills the name only when no argument is given. Every call in this class
         /// passes one explicitly.
         /// </summary>
-        protected void RaisePropertyChanged([CallerMemberName] string propertName = "")
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = "")
         {
             // The handler is read twice. An unsubscribe on another thread between the null check
             // and the call could leave it null.
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertName));
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }

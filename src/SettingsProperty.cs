@@ -254,8 +254,7 @@ namespace Welsarex.Lync.CI.Manager
             node = rootNavigator.SelectSingleNode("/isphone_config/phone_settings/ArrayOfDialPlanRule", nsmgr);
             if (node != null && !string.IsNullOrEmpty(node.Value))
             {
-                var wrapper = CoreManager.LyncSearchRule;
-                wrapper.LoadFromXml(node.OuterXml);
+                CoreManager.LyncSearchRule.LoadFromXml(node.OuterXml);
             }
 
         }
@@ -272,16 +271,16 @@ namespace Welsarex.Lync.CI.Manager
             if (Interfaces.Properties.PlatformType != PlatformType.AvayaBreeze)
                 return;
 
-            var obj = new AvayaBreezeProvisioning();
-            AvayaBreezeProvisioning oldObj = null;
+            var provisioning = new AvayaBreezeProvisioning();
+            AvayaBreezeProvisioning oldProvisioning = null;
 
             try
             {
                 // If reading or parsing fails, the error is only logged and the write goes on with
                 // default or half-filled objects, so fields not copied below can be reset.
-                obj = Utils.Deserialize<AvayaBreezeProvisioning>(File.ReadAllText(fileName));
+                provisioning = Utils.Deserialize<AvayaBreezeProvisioning>(File.ReadAllText(fileName));
                 if (!string.IsNullOrEmpty(oldContent))
-                    oldObj = Utils.Deserialize<AvayaBreezeProvisioning>(oldContent);
+                    oldProvisioning = Utils.Deserialize<AvayaBreezeProvisioning>(oldContent);
             }
             catch (Exception ex)
             {
@@ -293,24 +292,24 @@ namespace Welsarex.Lync.CI.Manager
             foreach (var k in new[] { "ShowKeypad", "WindowsStartup", "ShowQuickCallSidebar", "ShowQuickAccess"
         ,"IsReadOnlyShowKeypad", "IsReadOnlyWindowsStartup", "IsReadOnlyShowQuickCallSidebar" , "IsReadOnlyShowQuickAccess", })
             {
-                Utils.CopyPropertyToProvisioning(obj, k, Instance, forceReadOnly, oldObj);
+                Utils.CopyPropertyToProvisioning(provisioning, k, Instance, forceReadOnly, oldProvisioning);
             }
 
-            obj.SearchRules = CoreManager.LyncSearchRule.DialRules.ToArray();
+            provisioning.SearchRules = CoreManager.LyncSearchRule.DialRules.ToArray();
 
             if (forceReadOnly)
-                obj.IsReadOnlySearchRules = true;
-            else if (oldObj != null)
-                obj.IsReadOnlySearchRules = oldObj.IsReadOnlySearchRules;
+                provisioning.IsReadOnlySearchRules = true;
+            else if (oldProvisioning != null)
+                provisioning.IsReadOnlySearchRules = oldProvisioning.IsReadOnlySearchRules;
             else
-                obj.IsReadOnlySearchRules = CoreManager.LyncSearchRule.IsReadOnly;
+                provisioning.IsReadOnlySearchRules = CoreManager.LyncSearchRule.IsReadOnly;
 
-            var newCode = Utils.Serialize(obj);
+            var json = Utils.Serialize(provisioning);
 
             // The output is parsed again only to indent it, so the file stays readable for people.
-            newCode = JToken.Parse(newCode).ToString(Newtonsoft.Json.Formatting.Indented);
+            json = JToken.Parse(json).ToString(Newtonsoft.Json.Formatting.Indented);
 
-            File.WriteAllText(fileName, newCode);
+            File.WriteAllText(fileName, json);
         }
 
         /// <summary>
@@ -322,17 +321,17 @@ namespace Welsarex.Lync.CI.Manager
             if (Interfaces.Properties.PlatformType != PlatformType.AvayaBreeze)
                 return;
 
-            var obj = Utils.Deserialize<AvayaBreezeProvisioning>(json);
+            var provisioning = Utils.Deserialize<AvayaBreezeProvisioning>(json);
 
             foreach (var k in new[] { "ShowKeypad", "WindowsStartup", "ShowQuickCallSidebar", "ShowQuickAccess"})
             {
-                Utils.CopyPropertyFromProvisioning(this, k, obj, firstTime, forceReadWrite);
+                Utils.CopyPropertyFromProvisioning(this, k, provisioning, firstTime, forceReadWrite);
             }
 
             if (forceReadWrite)
                 CoreManager.LyncSearchRule.IsReadOnly = false;
             else
-                CoreManager.LyncSearchRule.IsReadOnly = obj.IsReadOnlySearchRules;
+                CoreManager.LyncSearchRule.IsReadOnly = provisioning.IsReadOnlySearchRules;
 
             // The provisioned rules replace the local list only when the rule set is in
             // provisioning mode, and are then saved to its own file.
@@ -340,9 +339,9 @@ namespace Welsarex.Lync.CI.Manager
             {
                 CoreManager.LyncSearchRule.DialRules.Clear();
 
-                foreach (var z in obj.SearchRules)
+                foreach (var rule in provisioning.SearchRules)
                 {
-                    CoreManager.LyncSearchRule.DialRules.Add(z);
+                    CoreManager.LyncSearchRule.DialRules.Add(rule);
                 }
 
                 CoreManager.LyncSearchRule.SaveToFile();

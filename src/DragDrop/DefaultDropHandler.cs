@@ -6,7 +6,7 @@ namespace Welsarex.Lync.CI.Manager.DragDrop
     using System.Windows.Media.Animation;
 
     /// <summary>
-    /// Default IDropTraget implementation.
+    /// Default IDropTarget implementation.
     /// </summary>
     public class DefaultDropHandler : IDropTarget
     {

@@ -174,13 +174,13 @@ namespace Welsarex.Lync.CI.Manager.DragDrop
 
                 // Both points come from GetPosition(null), so they share the same window-relative
                 // space.
-                Point dragStart = (Point)m_DragInfo.DragStartPosition;
-                Point dragDelta = e.GetPosition(null);
+                Point dragStart = m_DragInfo.DragStartPosition;
+                Point currentPosition = e.GetPosition(null);
 
                 // If the thresholds were 4, a move from (100,50) to (103,56) would start a drag,
                 // because the vertical offset of 6 exceeds 4.
-                if ((Math.Abs(dragDelta.X - dragStart.X) > SystemParameters.MinimumHorizontalDragDistance) ||
-                    (Math.Abs(dragDelta.Y - dragStart.Y) > SystemParameters.MinimumVerticalDragDistance))
+                if ((Math.Abs(currentPosition.X - dragStart.X) > SystemParameters.MinimumHorizontalDragDistance) ||
+                    (Math.Abs(currentPosition.Y - dragStart.Y) > SystemParameters.MinimumVerticalDragDistance))
                 {
                     try
                     {

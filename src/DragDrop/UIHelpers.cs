@@ -60,15 +60,15 @@ namespace Welsarex.Lync.CI.Manager.DragDrop
                 else
                 {
                     // Fall back to the logical parent of a framework content element
-                    FrameworkContentElement formatContentElement =
+                    FrameworkContentElement frameworkContentElement =
                         contentElement as FrameworkContentElement;
-                    if (formatContentElement == null)
+                    if (frameworkContentElement == null)
                     {
                         return null;
                     }
                     else
                     {
-                        return formatContentElement.Parent;
+                        return frameworkContentElement.Parent;
                     }
                 }
             }

@@ -268,9 +268,7 @@ namespace Welsarex.Lync.CI.Manager.Settings
 			Type[] allowedTypes = new Type[] { typeof(double), typeof(string), typeof(bool), typeof(List<string>) };
 			foreach (var pi in ToStoreProperties())
 			{
-				Type t = pi.PropertyType;
-
-				if (!allowedTypes.Contains(t))
+				if (!allowedTypes.Contains(pi.PropertyType))
 					throw new InvalidOperationException();
 			}
 		}

@@ -149,9 +149,9 @@ namespace Welsarex.Lync.CI.Manager.Windows
 					// Flags are cleared so that no saved restore-to-maximized or async flags carry
 					// over.
 					placement.flags = 0;
-					// A saved maximized (3) or minimized (2) state is restored as normal, so that
+					// A saved maximized or minimized state is restored as normal, so that
 					// restoring never opens the window hidden or full-screen.
-					if (placement.showCmd == 3 || placement.showCmd == 2)
+					if (placement.showCmd == SW_SHOWMAXIMIZED || placement.showCmd == SW_SHOWMINIMIZED)
 					{
 						placement.showCmd = SW_SHOWNORMAL;
 					}
@@ -171,10 +171,10 @@ namespace Welsarex.Lync.CI.Manager.Windows
 
 			public static WindowsAPI.WINDOWPLACEMENT GetWindowPlacement(Window window)
 			{
-				WindowsAPI.WINDOWPLACEMENT tSize = new WindowsAPI.WINDOWPLACEMENT();
+				WindowsAPI.WINDOWPLACEMENT placement = new WindowsAPI.WINDOWPLACEMENT();
 				// The return value is ignored. On failure the zero-initialized struct is returned.
-				GetWindowPlacement(new WindowInteropHelper(window).Handle, out tSize);
-				return tSize;
+				GetWindowPlacement(new WindowInteropHelper(window).Handle, out placement);
+				return placement;
 			}
 
 			public static string GetPlacement(IntPtr windowHandle)
@@ -207,14 +207,14 @@ namespace Welsarex.Lync.CI.Manager.Windows
 
 		private static void PlaceNextToTheirWindow(IntPtr ourWindow, IntPtr theirWindow)
 		{
-			Win.API.RECT rect;
-			Win.API.GetWindowRect(theirWindow, out rect);
-			Win.API.RECT rect2;
-			Win.API.GetWindowRect(ourWindow, out rect2);
+			Win.API.RECT theirRect;
+			Win.API.GetWindowRect(theirWindow, out theirRect);
+			Win.API.RECT ourRect;
+			Win.API.GetWindowRect(ourWindow, out ourRect);
 			// Moves our window flush to the left of theirs, top-aligned, and orders it just after
 			// theirs. Our width is preserved because resizing is ignored. It does not activate or
 			// wait.
-			Win.API.SetWindowPos(ourWindow, theirWindow, rect.Left - (rect2.Right - rect2.Left), rect.Top, 0, 0, Win.API.SetWindowPosFlags.AsynchronousWindowPosition | Win.API.SetWindowPosFlags.DoNotActivate | Win.API.SetWindowPosFlags.DoNotChangeOwnerZOrder | Win.API.SetWindowPosFlags.IgnoreResize);
+			Win.API.SetWindowPos(ourWindow, theirWindow, theirRect.Left - (ourRect.Right - ourRect.Left), theirRect.Top, 0, 0, Win.API.SetWindowPosFlags.AsynchronousWindowPosition | Win.API.SetWindowPosFlags.DoNotActivate | Win.API.SetWindowPosFlags.DoNotChangeOwnerZOrder | Win.API.SetWindowPosFlags.IgnoreResize);
 		}
 	}
 }

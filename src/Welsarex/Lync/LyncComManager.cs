@@ -48,12 +48,12 @@ namespace Welsarex.Lync
         private static LyncClient _lyncClient = null;
         private static LyncConversationManager lyncConversationManager = null;
         private static Automation _myAutomation = null;
+        private static bool _dockable { get; set; }
+        private const int THREAD_SLEEP_INTERVAL = 2000;
         /// <summary>
         /// The loop flag is read by the background thread and set by Dispose without locking, so
         /// stopping takes effect on the next pass, up to one sleep interval later.
         /// </summary>
-        private static bool _dockable { get; set; }
-        private const int THREAD_SLEEP_INTERVAL = 2000;
 		private static bool _endThreads = false;
         private static bool _isRunningThread = false;
         private static Object _thisLock = new Object();
@@ -289,10 +289,10 @@ namespace Welsarex.Lync
             if (sContact != null)
             {
                 convContact.ContactID = sContact.Uri;
-                var obj = sContact.GetContactInformation(ContactInformationType.DisplayName);
-                if (obj != null)
+                var displayName = sContact.GetContactInformation(ContactInformationType.DisplayName);
+                if (displayName != null)
                 {
-                    convContact.ContactLabel = obj.ToString();
+                    convContact.ContactLabel = displayName.ToString();
                 }
                 
                 List<object> ce = sContact.GetContactInformation(ContactInformationType.ContactEndpoints) as List<object>;
@@ -306,7 +306,7 @@ namespace Welsarex.Lync
                             // The label is the endpoint type name, the same text
                             // GetContactEndPoint compares against.
                             convContactEndpoint.Label = contactEndpoint.Type.ToString();
-                            convContactEndpoint.Number = contactEndpoint.Uri.ToString().Replace("tel:", "");
+                            convContactEndpoint.Number = contactEndpoint.Uri.Replace("tel:", "");
                             convContact.ContactEndpointList.Add(convContactEndpoint);
                         }
                     }
@@ -576,7 +576,7 @@ namespace Welsarex.Lync
         /// <summary>
         /// Every new conversation, incoming or outgoing, is handed to the conversation manager.
         /// </summary>
-        static void _lyncConvervManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
+        static void ConversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
         {
             lyncConversationManager.ManageConversation(e.Conversation);
             if (SettingsProperty.Instance.ShowQuickCallSidebar)
@@ -618,8 +618,8 @@ namespace Welsarex.Lync
                         // object returned again is not attached twice.
                         _lyncClient.Self.Contact.ContactInformationChanged -= contact_ContactInformationChanged;
                         _lyncClient.Self.Contact.ContactInformationChanged += contact_ContactInformationChanged;
-                        _lyncClient.ConversationManager.ConversationAdded -= _lyncConvervManager_ConversationAdded;
-                        _lyncClient.ConversationManager.ConversationAdded += _lyncConvervManager_ConversationAdded;
+                        _lyncClient.ConversationManager.ConversationAdded -= ConversationManager_ConversationAdded;
+                        _lyncClient.ConversationManager.ConversationAdded += ConversationManager_ConversationAdded;
                         _myAutomation = LyncClient.GetAutomation();
                         System.Diagnostics.Trace.WriteLine("Lync available");
                     }
@@ -707,7 +707,7 @@ namespace Welsarex.Lync
                         // A non-empty current sound is copied to settingBackup before the default
                         // value is emptied, so a later run does not overwrite the backup with an empty
                         // value.
-                        myKey.SetValue("settingBackup", (string)settingvalue, Microsoft.Win32.RegistryValueKind.String);
+                        myKey.SetValue("settingBackup", settingvalue, Microsoft.Win32.RegistryValueKind.String);
                     }
 
                     myKey.SetValue("", "", Microsoft.Win32.RegistryValueKind.String);

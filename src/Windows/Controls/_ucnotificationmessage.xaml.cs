@@ -31,9 +31,9 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls
 		{
 			// The link's Tag is opened through the shell, so it can be a URL or a tel/sip URI. A
 			// null Tag throws here.
-			var num = (sender as FlatButton)?.Tag.ToString();
-			if (string.IsNullOrWhiteSpace(num)) return;
-			Process.Start(new ProcessStartInfo(num));
+			var link = (sender as FlatButton)?.Tag.ToString();
+			if (string.IsNullOrWhiteSpace(link)) return;
+			Process.Start(new ProcessStartInfo(link));
 		}
 	}
 

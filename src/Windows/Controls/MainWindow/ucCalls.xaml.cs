@@ -347,10 +347,10 @@ namespace Welsarex.Lync.CI.Manager.Windows.Controls.MainWindow {
             // The merge button appears only when exactly one real call is idle and outside the
             // conference. With zero or several such calls, the button stays hidden and
             // callForConference stays null.
-            var onIdle = this.calls.Where(c => (c.CurrentCallState == Interfaces.CallSession.CallState.IDLE) && !c.InConference() && c.Fake == false);
-            if (onIdle.Count() == 1) {
+            var idleCalls = this.calls.Where(c => (c.CurrentCallState == Interfaces.CallSession.CallState.IDLE) && !c.InConference() && c.Fake == false);
+            if (idleCalls.Count() == 1) {
                 imgConf.Visibility = Visibility.Visible;
-                this.callForConference = onIdle.First();
+                this.callForConference = idleCalls.First();
             }
         }
 
